@@ -1,14 +1,13 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Configuration;
+using System.Net;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.Threading;
-using System.Web;
 
 namespace FrimsApi
 {
@@ -68,10 +67,13 @@ namespace FrimsApi
         public void DeserializeRequest(Message message, object[] parameters)
         {
             Inner.DeserializeRequest(message, parameters);
-            NameValueCollection query = HttpUtility.ParseQueryString(message.Headers.To.Query);
-            for (int i = 0; i < Parameters.Length; i++)
-                if (Parameters[i].ParameterType == typeof(string) && query[Parameters[i].Name] != null)
-                    parameters[i] = query[Parameters[i].Name];
+            foreach (string pair in message.Headers.To.Query.TrimStart('?').Split('&'))
+            {
+                string[] nameValue = pair.Split(new[] { '=' }, 2);
+                int i = Array.FindIndex(Parameters, p => p.ParameterType == typeof(string) && p.Name == WebUtility.UrlDecode(nameValue[0]));
+                if (i >= 0 && nameValue.Length == 2)
+                    parameters[i] = WebUtility.UrlDecode(nameValue[1]);
+            }
         }
 
         public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result) => Inner.SerializeReply(messageVersion, parameters, result);
