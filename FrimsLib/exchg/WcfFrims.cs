@@ -18,14 +18,15 @@ namespace FrimsLib.exchg
             JObject device = JObject.Parse(data);
             Check(!string.IsNullOrEmpty(CellNo), "CellNo is needed.");
             object[] values = { (long?)device["AccountId"], (string)device["DeptId"], (string)device["Unit"], (string)device["Pin"], (string)device["Driver"], data, CellNo };
-            if (Query("SELECT Id FROM Asset WHERE CellNo=@p0", CellNo).Rows.Count == 0)
+            DataTable enrolled = Query("SELECT Id FROM Asset WHERE CellNo=@p0", CellNo);
+            if (enrolled.Rows.Count == 0)
             {
                 Check(values[0] != null, "AccountId is needed to enrol CellNo " + CellNo + ".");
                 return Insert("INSERT INTO Asset (AccountId, DeptId, Unit, Pin, Driver, Info, CellNo) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)", values);
             }
             Execute("UPDATE Asset SET AccountId=IFNULL(@p0, AccountId), DeptId=IFNULL(@p1, DeptId), Unit=IFNULL(@p2, Unit), Pin=IFNULL(@p3, Pin), " +
                 "Driver=IFNULL(@p4, Driver), Info=@p5 WHERE CellNo=@p6", values);
-            return Cell(CellNo)["Id"];
+            return enrolled.Rows[0]["Id"];
         });
 
         public Result GetDeviceInfo(string Pin) => Run(() => ByPin(Pin).Table);
