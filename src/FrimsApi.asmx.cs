@@ -581,6 +581,7 @@ namespace FrimsApi
                     }
                     catch (Exception)
                     {
+                        return false;
                     }
                 }
 

@@ -53,6 +53,9 @@ namespace FrimsApi.Tests
             Assert.True((bool)JObject.Parse(Post("UpdateUserDetail", form))["UpdateUserDetailResult"]);
             Assert.Equal("file body", File.ReadAllText(Path.Combine(@"C:\work\2023\doc\HTTPS", "upload.txt")));
             Assert.False((bool)JObject.Parse(Post("UpdateUserDetail", new StringContent("not multipart")))["UpdateUserDetailResult"]);
+            Directory.Delete(@"C:\work\2023\doc\HTTPS", true);
+            try { Assert.False((bool)JObject.Parse(Post("UpdateUserDetail", form))["UpdateUserDetailResult"]); }
+            finally { Directory.CreateDirectory(@"C:\work\2023\doc\HTTPS"); }
         }
 
         [Fact]
