@@ -16,11 +16,13 @@ namespace FrimsApi.Tests
     {
         public static readonly string Url = ConfigurationManager.AppSettings["Url"];
         public static readonly HttpClient Http = new HttpClient();
+        /// <summary>The folder UpdateUserDetail's code saves into.</summary>
+        public const string UploadFolder = @"C:\work\2023\doc\HTTPS";
 
         static Api()
         {
             File.Delete("frims-test.db");
-            Directory.CreateDirectory(@"C:\work\2023\doc\HTTPS");
+            Directory.CreateDirectory(UploadFolder);
             Program.Open(Url);
         }
 

@@ -51,11 +51,11 @@ namespace FrimsApi.Tests
         {
             var form = new MultipartFormDataContent { { new StringContent("1"), "a" }, { new StringContent("2"), "b" }, { new StringContent("file body"), "file", "upload.txt" } };
             Assert.True((bool)JObject.Parse(Post("UpdateUserDetail", form))["UpdateUserDetailResult"]);
-            Assert.Equal("file body", File.ReadAllText(Path.Combine(@"C:\work\2023\doc\HTTPS", "upload.txt")));
+            Assert.Equal("file body", File.ReadAllText(Path.Combine(UploadFolder, "upload.txt")));
             Assert.False((bool)JObject.Parse(Post("UpdateUserDetail", new StringContent("not multipart")))["UpdateUserDetailResult"]);
-            Directory.Delete(@"C:\work\2023\doc\HTTPS", true);
+            Directory.Delete(UploadFolder, true);
             try { Assert.False((bool)JObject.Parse(Post("UpdateUserDetail", form))["UpdateUserDetailResult"]); }
-            finally { Directory.CreateDirectory(@"C:\work\2023\doc\HTTPS"); }
+            finally { Directory.CreateDirectory(UploadFolder); }
         }
 
         [Fact]
