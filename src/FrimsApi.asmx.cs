@@ -545,7 +545,7 @@ namespace FrimsApi
         public bool UpdateUserDetail(Stream stream)
         {
             IncomingWebRequestContext request = WebOperationContext.Current.IncomingRequest;
-            string userAgent = request.Headers["Authorization"];
+            string authorization = request.Headers["Authorization"];
             string cacheControl = request.Headers["cache-control"];
             string postmanToken = request.Headers["postman-token"];
             
